@@ -82,6 +82,11 @@ namespace ServiceCensusCore.Controllers
                     _fieldValue.Add(request.fieldValues);
                     _result.Result = _recordManager.UpdateRecord(request.RecordId, _fieldValue);
                 }
+                else
+                {
+                    _result.Result = false;
+                    _result.ErrorCodes = HelpersTools.GetErrorCode(ErrorId.UnknownError, request.Validate().Messages);
+                }
             }
             catch (Exception ex)
             {
@@ -108,6 +113,11 @@ namespace ServiceCensusCore.Controllers
                     _recordManager = new MqIssueManager(SessionResources.CensusSession);
                     _fieldValue.Add(request.fieldValues);
                     _result.Data = _recordManager.GetInfo(request.RecordId, _fieldValue.ToStringIDs());
+                }
+                else
+                {
+                    _result.Result = false;
+                    _result.ErrorCodes = HelpersTools.GetErrorCode(ErrorId.UnknownError, request.Validate().Messages);
                 }
             }
             catch (Exception ex)
