@@ -76,6 +76,8 @@ namespace ServiceCensusCore.Controllers
 
             try
             {
+                initialize(userName, "Roles");
+
                 if (AuthResources.AppFlowMetadata == null)
                 {
                     AuthResources.AppFlowMetadata = new AppFlowMetadata();

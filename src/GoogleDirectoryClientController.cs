@@ -15,7 +15,7 @@ namespace ServiceCensusCore.Controllers
         private Manager _manager;
         private Converter _converter;
         private ImportTool _importTool;
-        private string _strPath = @"C:\Program Files (x86)\Northwind\ConnectServer\Import\ExternalData\";
+        private string _strPath = @"C:\Program Files (x86)\Fabrikam\ConnectServer\Import\ExternalData\";
         private SettingsManager _settingsManager;
 
         #region Displaying
@@ -48,6 +48,7 @@ namespace ServiceCensusCore.Controllers
                 _settingsManager = new SettingsManager(SessionResources.CensusSession.CenSessionApp);
                 _settingsManager.GetGSuiteSettings();
 
+                _manager = new Manager(SessionResources.GSuiteCredentials.API_DirectoryCustomerId, SessionResources.GSuiteCredentials.API_DirectoryKEY);
                 _converter = new Converter(SessionResources.CensusSession.CurrentProject, XMLConverterSpecialCondition.ContactsConvert);
                 _importTool = new ImportTool();
             }
@@ -58,6 +59,7 @@ namespace ServiceCensusCore.Controllers
         public OperationResult<IList<User>> GetUsers()
         {
             OperationResult<IList<User>> _result = new OperationResult<IList<User>>();
+            initialize("admin");
 
             IList<User> users = _manager.GetUsers();
             _result.Data = users;

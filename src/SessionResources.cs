@@ -1,3 +1,4 @@
+using Google.Apis.Auth.OAuth2.Mvc;
 using MqCenCore;
 
 namespace ServiceCensusCore
@@ -15,6 +16,11 @@ namespace ServiceCensusCore
             }
             return CensusSession;
         }
+    }
+
+    public static class AuthResources
+    {
+        public static FlowMetadata AppFlowMetadata { get; set; }
     }
 }
 
