@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Google.Apis.Admin.Directory.directory_v1;
 using Google.Apis.Admin.Directory.directory_v1.Data;
-using Google.Apis.Requests;
 using Google.Apis.Services;
 using MqCenCore;
 using ServiceCensusCore;
@@ -75,14 +74,14 @@ namespace XMLImporter
             _key = key;
         }
 
-        public async Task<IList<MobileDevice>> GetMobileDevices(DirectoryService service)
+        public Task<IList<MobileDevice>> GetMobileDevices(DirectoryService service)
         {
-            return (await service.Mobiledevices.List(_customerId).ExecuteAsync()).Mobiledevices;
+            return service.Mobiledevices.List(_customerId).ExecuteAsync();
         }
 
-        public async Task<IList<ChromeOsDevice>> GetChromeOsDevices(DirectoryService service)
+        public Task<IList<ChromeOsDevice>> GetChromeOsDevices(DirectoryService service)
         {
-            return (await service.Chromeosdevices.List(_customerId).ExecuteAsync()).Chromeosdevices;
+            return service.Chromeosdevices.List(_customerId).ExecuteAsync();
         }
 
         public Task<IList<ChromeOsDevice>> GetChromeOsDevices()
@@ -92,8 +91,7 @@ namespace XMLImporter
 
         public IList<User> GetUsers()
         {
-            return new DirectoryService(new BaseClientService.Initializer { ApiKey = _key }).Users.List()
-                .Configure(request => request.Customer = _customerId).Execute().UsersValue;
+            return new DirectoryService(new BaseClientService.Initializer { ApiKey = _key }).Users.List(_customerId).Execute();
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Google.Apis.Admin.Directory.directory_v1, which no registry here serves: the list requests
-// XMLImporter.Manager calls, on the served BaseClientService, and the data they answer.
+// Stand-in for Google.Apis.Admin.Directory.directory_v1 (not served here) on the served BaseClientService: each
+// resource is its list request and answers the list itself.
 using System.Collections.Generic;
 using System.Web.Configuration;
 using Google.Apis.Admin.Directory.directory_v1.Data;
@@ -7,7 +7,6 @@ using Google.Apis.Discovery;
 using Google.Apis.Requests;
 using Google.Apis.Services;
 using Google.Apis.Util;
-using Newtonsoft.Json;
 
 namespace Google.Apis.Admin.Directory.directory_v1
 {
@@ -17,9 +16,9 @@ namespace Google.Apis.Admin.Directory.directory_v1
         {
         }
 
-        public ListRequest<ChromeOsDevices> Chromeosdevices { get { return new ListRequest<ChromeOsDevices>(this, "customer/{customer}/devices/chromeos"); } }
-        public ListRequest<MobileDevices> Mobiledevices { get { return new ListRequest<MobileDevices>(this, "customer/{customer}/devices/mobile"); } }
-        public ListRequest<Data.Users> Users { get { return new ListRequest<Data.Users>(this, "users"); } }
+        public ListRequest<ChromeOsDevice> Chromeosdevices { get { return new ListRequest<ChromeOsDevice>(this, "customer/{customer}/devices/chromeos"); } }
+        public ListRequest<MobileDevice> Mobiledevices { get { return new ListRequest<MobileDevice>(this, "customer/{customer}/devices/mobile"); } }
+        public ListRequest<User> Users { get { return new ListRequest<User>(this, "users"); } }
 
         public override string Name { get { return "admin"; } }
         public override string BaseUri { get { return WebConfigurationManager.AppSettings["GoogleDirectoryUrl"]; } }
@@ -27,7 +26,7 @@ namespace Google.Apis.Admin.Directory.directory_v1
         public override IList<string> Features { get { return new string[0]; } }
     }
 
-    public class ListRequest<TResponse> : ClientServiceRequest<TResponse>
+    public class ListRequest<T> : ClientServiceRequest<IList<T>>
     {
         private string _restPath;
 
@@ -38,14 +37,12 @@ namespace Google.Apis.Admin.Directory.directory_v1
             RequestParameters.Add("customer", new Parameter { Name = "customer", ParameterType = restPath.Contains("{customer}") ? "path" : "query" });
         }
 
-        // the resource's list method: the service's resources are their list requests
-        public ListRequest<TResponse> List(string customer = null)
+        public ListRequest<T> List(string customer = null)
         {
             Customer = customer;
             return this;
         }
 
-        // in the path of the device lists, in the query of the user list
         [RequestParameter("customer", RequestParameterType.Query)]
         public string Customer { get; set; }
 
@@ -65,11 +62,6 @@ namespace Google.Apis.Admin.Directory.directory_v1.Data
         public string Status { get; set; }
     }
 
-    public class ChromeOsDevices
-    {
-        public IList<ChromeOsDevice> Chromeosdevices { get; set; }
-    }
-
     public class MobileDevice
     {
         public string DeviceId { get; set; }
@@ -78,19 +70,8 @@ namespace Google.Apis.Admin.Directory.directory_v1.Data
         public string Status { get; set; }
     }
 
-    public class MobileDevices
-    {
-        public IList<MobileDevice> Mobiledevices { get; set; }
-    }
-
     public class User
     {
         public string PrimaryEmail { get; set; }
-    }
-
-    public class Users
-    {
-        [JsonProperty("users")]
-        public IList<User> UsersValue { get; set; }
     }
 }

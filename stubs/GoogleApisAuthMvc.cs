@@ -1,5 +1,4 @@
-// Stand-in for Google.Apis.Auth.Mvc, which no registry here serves: the members the G Suite controllers call,
-// on the served AuthorizationCodeWebApp.
+// Stand-in for Google.Apis.Auth.Mvc (not served here): the members the controllers call, on the served Google.Apis.Auth.
 using System;
 using System.Linq;
 using System.Threading;
@@ -13,8 +12,6 @@ namespace Google.Apis.Auth.OAuth2.Mvc
 {
     public abstract class FlowMetadata
     {
-        public virtual string AuthCallback { get { return "/AuthCallback/IndexAsync"; } }
-
         public abstract IAuthorizationCodeFlow Flow { get; }
 
         public abstract string GetUserId(Controller controller);
@@ -25,7 +22,7 @@ namespace Google.Apis.Auth.OAuth2.Mvc
         private string _userId;
 
         public AuthorizationCodeMvcApp(Controller controller, FlowMetadata flowData)
-            : base(flowData.Flow, new Uri(controller.Request.Url, flowData.AuthCallback).ToString(), controller.Request.Url.ToString())
+            : base(flowData.Flow, new Uri(controller.Request.Url, "/AuthCallback/IndexAsync").ToString(), controller.Request.Url.ToString())
         {
             _userId = flowData.GetUserId(controller);
         }

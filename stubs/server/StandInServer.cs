@@ -1,6 +1,4 @@
-// Stand-in for hosts this machine can't reach: Google's OAuth servers (authorization approves at once, token exchanges
-// a code it issued) and Admin Directory lists from directory.json, for a bearer token it issued or an API key.
-// Run: mono StandInServer.exe http://127.0.0.1:8081/ directory.json
+// Stand-in for Google's sign-in (approves at once), token and Admin Directory servers. Args: prefix, data file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,7 +26,7 @@ class StandInServer
             var response = context.Response;
             var id = Guid.NewGuid().ToString("N");
             response.StatusCode = 401;
-            object body = new { error = new { code = 401, message = "Login Required" } };
+            object body = null;
             if (path == "/o/oauth2/auth")
             {
                 codes.Add(id);
@@ -43,9 +41,9 @@ class StandInServer
             else if (query["key"] != null || tokens.Contains((context.Request.Headers["Authorization"] ?? "").Replace("Bearer ", "")))
             {
                 var customer = query["customer"] ?? path.Split('/')[5];
-                var list = path.EndsWith("/chromeos") ? "chromeosdevices" : path.EndsWith("/mobile") ? "mobiledevices" : "users";
+                var list = path.Substring(path.LastIndexOf('/') + 1);
                 response.StatusCode = customers.ContainsKey(customer) ? 200 : 404;
-                body = response.StatusCode == 200 ? new Dictionary<string, object> { { list, ((Dictionary<string, object>)customers[customer])[list] } } : null;
+                body = response.StatusCode == 200 ? ((Dictionary<string, object>)customers[customer])[list] : null;
             }
             var bytes = Encoding.UTF8.GetBytes(json.Serialize(body));
             response.ContentType = "application/json";
