@@ -48,6 +48,7 @@ namespace XMLImporter
             var project = session.CurrentProject;
             var names = project.Elements("Field").Select(f => (string)f.Attribute("Name")).ToList();
             var keyField = (string)import.Attribute("KeyField");
+            var manager = new MqIssueManager(session);
             foreach (var item in XDocument.Load((string)import.Attribute("File")).Root.Elements("Record"))
             {
                 var values = item.Elements("Field").Where(f => names.Contains((string)f.Attribute("Name"))).ToDictionary(f => (string)f.Attribute("Name"), f => f.Value);
@@ -57,7 +58,7 @@ namespace XMLImporter
                 {
                     project.Add(new XElement("Record", new XAttribute("Id", recordId)));
                 }
-                new MqIssueManager(session).UpdateRecord(recordId.ToString(), values);
+                manager.UpdateRecord(recordId.ToString(), values);
             }
             return Task.FromResult(0);
         }
