@@ -23,7 +23,7 @@ namespace ServiceCensusCore.Controllers
             // Set the name
             ViewBag.Name = claimsPrincipal?.FindFirst("name")?.Value;
 
-            MqUtilsNET.MqEventLog.LogWarning("userClaims:" + ViewBag.Name.ToString());
+            MqUtilsNET.MqEventLog.LogWarning("userClaims:" + ViewBag.Name?.ToString());
             ViewBag.Username = claimsPrincipal?.FindFirst(System.IdentityModel.Claims.ClaimTypes.Name)?.Value; // The 'preferred_username' claim can be used for showing the username
             ViewBag.Subject = claimsPrincipal?.FindFirst(ClaimTypes.NameIdentifier)?.Value;
             ViewBag.TenantId = claimsPrincipal?.FindFirst("http://schemas.microsoft.com/identity/claims/tenantid")?.Value;
