@@ -100,7 +100,7 @@ namespace ServiceCensusCore.Controllers
 
                     _converter.ConvertToVNXML(_strPath + "MobileDevices\\MobileDevices.xml", mobileDevices);
 
-                    return base.Json(new { Result = true, Message = "Now you can close this window" }, JsonRequestBehavior.AllowGet);
+                    return Json(new { Result = true, Message = "Now you can close this window" }, JsonRequestBehavior.AllowGet);
                 }
                 else
                 {
@@ -114,7 +114,7 @@ namespace ServiceCensusCore.Controllers
             }
         }
 
-        [HttpGetAttribute]
+        [HttpGet]
         public async Task<ActionResult> ChomeOSDevicesToXML()
         {
             IList<MobileDevice> mobileDevices = null;
@@ -162,7 +162,7 @@ namespace ServiceCensusCore.Controllers
                 }
                 else
                 {
-                    return base.Json(new { Result = false, IsValid = false, Message = "The User Name is required." }, JsonRequestBehavior.AllowGet);
+                    return Json(new { Result = false, IsValid = false, Message = "The User Name is required." }, JsonRequestBehavior.AllowGet);
                 }
             }
             catch (Exception)
@@ -171,7 +171,7 @@ namespace ServiceCensusCore.Controllers
             }
         }
 
-        [HttpGetAttribute]
+        [HttpGet]
         public ActionResult IndexAsync(CancellationToken cancellationToken)
         {
             try
