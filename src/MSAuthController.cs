@@ -16,17 +16,16 @@ namespace ServiceCensusCore.Controllers
     {
         public RedirectResult GetIdentity()
         {
-            // Get the claims principal from OWIN
-            var context = HttpContext.GetOwinContext();
-            var claimsPrincipal = User.Identity as ClaimsIdentity;
+            // Get the claims identity from OWIN
+            var claimsIdentity = User.Identity as ClaimsIdentity;
 
             // Set the name
-            ViewBag.Name = claimsPrincipal?.FindFirst("name")?.Value;
+            ViewBag.Name = claimsIdentity?.FindFirst("name")?.Value;
 
             MqUtilsNET.MqEventLog.LogWarning("userClaims:" + ViewBag.Name?.ToString());
-            ViewBag.Username = claimsPrincipal?.FindFirst(System.IdentityModel.Claims.ClaimTypes.Name)?.Value; // The 'preferred_username' claim can be used for showing the username
-            ViewBag.Subject = claimsPrincipal?.FindFirst(ClaimTypes.NameIdentifier)?.Value;
-            ViewBag.TenantId = claimsPrincipal?.FindFirst("http://schemas.microsoft.com/identity/claims/tenantid")?.Value;
+            ViewBag.Username = claimsIdentity?.FindFirst(System.IdentityModel.Claims.ClaimTypes.Name)?.Value; // The 'preferred_username' claim can be used for showing the username
+            ViewBag.Subject = claimsIdentity?.FindFirst(ClaimTypes.NameIdentifier)?.Value;
+            ViewBag.TenantId = claimsIdentity?.FindFirst("http://schemas.microsoft.com/identity/claims/tenantid")?.Value;
             StringBuilder url = new StringBuilder();
             url.Append("LogonType=4" + "&");
             url.Append("UserName=" + ViewBag.Username + "&");
@@ -40,7 +39,6 @@ namespace ServiceCensusCore.Controllers
         }
         public void LogOut()
         {
-            var ctx = Request.GetOwinContext().Request.Cookies;
             var authenticationTypes = HttpContext.GetOwinContext().Authentication.GetAuthenticationTypes().Select(o => o.AuthenticationType).ToArray();
 
             Request.GetOwinContext().Authentication.SignOut(authenticationTypes);
